@@ -1,0 +1,14 @@
+namespace CalraTor;
+
+internal static class ApplicationConfiguration
+{
+    /// <summary>
+    /// This must run before the first form is created.
+    /// </summary>
+    public static void Initialize()
+    {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+        Application.SetHighDpiMode(HighDpiMode.SystemAware);
+    }
+}
