@@ -111,7 +111,7 @@ static class Program
     /// <summary>
     /// Ako ne postoji posavke datoteka u LocalAppData, napravi je od default-a.
     /// </summary>
-    private static string EnsureUserAppSettings(string appName)
+    internal static string EnsureUserAppSettings(string appName)
     {
         // The default file is required because it is also the copy source for a first run.
         var defaultPath = Path.Combine(AppContext.BaseDirectory, AppSettingsFileName);
@@ -205,7 +205,7 @@ public static class StateClass
         {
             lock (_syncRoot)
             {
-                return _runningLookup.ContainsKey(WelmeLor.Models.TipVageEnum.Mettler);
+                return _runningLookup.ContainsKey(WelmeLor.Models.TipVageEnum.MettlerToledo);
             }
         }
     }
@@ -353,7 +353,7 @@ public static class StateClass
 
     private static bool IsSupported(WelmeLor.Models.TipVageEnum tipVage)
     {
-        return tipVage == WelmeLor.Models.TipVageEnum.Bizerba || tipVage == WelmeLor.Models.TipVageEnum.Mettler;
+        return tipVage == WelmeLor.Models.TipVageEnum.Bizerba || tipVage == WelmeLor.Models.TipVageEnum.MettlerToledo;
     }
 
     private static bool IsSameConfigRunning(WelmeLor.Models.VagaConfigModel config, string configKey)

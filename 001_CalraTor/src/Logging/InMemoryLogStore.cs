@@ -76,7 +76,7 @@ internal sealed class InMemoryLogStore
         }
 
         // With a limit of 4000, this keeps 3997 characters plus "..." for 4000 in total.
-        return string.Concat(entry.AsSpan(0, _maximumEntryLength - 3), "...");
+        return entry.Substring(0, _maximumEntryLength - 3) + "...";
     }
 }
 

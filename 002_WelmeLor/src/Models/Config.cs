@@ -1,4 +1,3 @@
-using INIFileParser;
 using System;
 using System.Collections.Generic;
 using System.Resources;
