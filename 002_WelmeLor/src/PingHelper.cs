@@ -12,9 +12,18 @@ public async Task<bool> PingajVage(VagaConfigModel config)
 Log.Information("Starting ping for vaga {VagaId}", config.Naziv);
 try
 {
-// No network call is made here; the delay only stands in for a ping, so this always reports
-// success.
-await Task.Delay(1000);
+// Every active scale is pinged; the config succeeds only when each one answered.
+var sveSeJavljaju = true;
+foreach (var vaga in config.Vage.Where(v => v.Active))
+{
+if (!await PingajVagu(vaga))
+sveSeJavljaju = false;
+}
+if (!sveSeJavljaju)
+{
+Log.Error("Ping failed for vaga {VagaId}", config.Naziv);
+return false;
+}
 Log.Warning("Ping successful for vaga {VagaId}", config.Naziv);
 return true;
 }
