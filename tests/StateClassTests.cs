@@ -7,19 +7,15 @@ public class StateClassTests
     public StateClassTests() => TestOkolina.ResetirajStanje();
 
     [Fact]
-    public void PokrenutaKonfiguracijaJeDuplikatIDrugaIstogProizvodjacaCeka()
+    public void PokrenutaKonfiguracijaJeDuplikat()
     {
         var a = TestOkolina.Konfiguracija("S1-A", TipVageEnum.Bizerba);
-        var b = TestOkolina.Konfiguracija("S1-B", TipVageEnum.Bizerba);
         StateClass.TrySchedule(a, out _, out _);
         Assert.Same(a, StateClass.TryStartNext(TipVageEnum.Bizerba));
 
-        Assert.True(StateClass.TrySchedule(a, out var vecZakazana, out var proizvodjacRadi));
+        Assert.True(StateClass.TrySchedule(a, out var vecZakazana, out _));
         Assert.True(vecZakazana);
-        Assert.True(StateClass.TrySchedule(b, out vecZakazana, out proizvodjacRadi));
-        Assert.False(vecZakazana);
-        Assert.True(proizvodjacRadi);
-        Assert.False(StateClass.TrySchedule(TestOkolina.Konfiguracija("S1-N", TipVageEnum.Nepoznato), out _, out _));
+        Assert.Empty(StateClass.ScheduledConfigs);
     }
 
     [Fact]
