@@ -56,8 +56,7 @@ static class Program
         // A missing key and a failed read both leave the fallback update address.
         try
         {
-            var azajUbdejt = Configuration.GetValue<string>("AppSettings:UpdateServer");
-            StateClass.AdresaZaUpdate = azajUbdejt ?? "https://update-server.example";
+            StateClass.AdresaZaUpdate = Configuration.GetValue<string>("AppSettings:UpdateServer") ?? "https://update-server.example";
         }
         catch (Exception)
         {
@@ -87,8 +86,7 @@ static class Program
  
         try
         {
-            var dir = AppContext.BaseDirectory;
-            Log.Information("Application starting v 20260610-2. Radni direktorij: " + dir);
+            Log.Information("Application starting v 20260610-2. Radni direktorij: " + AppContext.BaseDirectory);
             ApplicationConfiguration.Initialize();
  
             Application.Run(new GlavnaForma(vagaConfigs));
